@@ -1,0 +1,28 @@
+using System.Runtime.InteropServices;
+using System.Windows;
+
+namespace Emzi0767.MassMediaResizer6
+{
+    internal static class Win32
+    {
+        [StructLayout(LayoutKind.Sequential)]
+        private struct POINT
+        {
+            public int X;
+            public int Y;
+        }
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool GetCursorPos(out POINT point);
+
+        /// <summary>
+        /// Gets the cursor's position on the screen, in pixels.
+        /// </summary>
+        public static Point GetMousePosition()
+        {
+            GetCursorPos(out var point);
+            return new Point(point.X, point.Y);
+        }
+    }
+}
