@@ -150,7 +150,7 @@ namespace Emzi0767.MassMediaResizer6 {
             // Closing is cancelled for every close route, the OK button and the title bar alike,
             // while a single combined PDF has no usable name. The dialog cannot be dismissed until
             // a non-blank name is entered or another format is chosen.
-            if (this.CurrentConversionFormat.Format == RescaleFormat.PdfSingle && string.IsNullOrWhiteSpace(this.OutputName)) {
+            if ((this.CurrentConversionFormat.Format == RescaleFormat.PdfSingle || this.CurrentConversionFormat.Format == RescaleFormat.PdfSingleMargins) && string.IsNullOrWhiteSpace(this.OutputName)) {
                 e.Cancel = true;
                 MessageBox.Show(this, Utilities.GetLocalizedString("OptionsWindowSingleText"), Utilities.GetLocalizedString("OptionsWindowSingleTitle"), MessageBoxButton.OK, MessageBoxImage.Warning);
             }
