@@ -112,12 +112,12 @@ namespace QuestPDF.Elements
         private List<(Container Cell, XRect Area)> Layout(XSize available)
         {
             var total = this.Columns.Sum();
+            var widths = this.Columns.Select(x => available.Width * x / total).ToList();
             var layout = new List<(Container, XRect)>();
             var top = 0.0;
             for (var row = 0; row * this.Columns.Count < this.Cells.Count; row++)
             {
                 var cells = this.Cells.Skip(row * this.Columns.Count).Take(this.Columns.Count).ToList();
-                var widths = this.Columns.Select(x => available.Width * x / total).ToList();
                 var height = cells.Select((x, i) => x.Measure(new XSize(widths[i], available.Height - top)).Height).Max();
 
                 var left = 0.0;
