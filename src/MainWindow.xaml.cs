@@ -339,6 +339,13 @@ namespace Emzi0767.MassMediaResizer6
                 item.Prepare();
 
             this._processThread = null;
+            // Files added after the loop ended saw this thread still set and started none, so the
+            // UI thread starts one for them.
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                if (this._processThread == null && !this._processQueue.IsEmpty)
+                    this.BeginProcessing();
+            }));
         }
 
         private void BeginRescale(RescaleData data)
@@ -355,8 +362,7 @@ namespace Emzi0767.MassMediaResizer6
         private void RescaleAll(RescaleData data)
         {
             // Waits until queued items have finished Prepare before any Rescale call.
-            if (this._processThread != null)
-                this._processThread.Join();
+            this._processThread?.Join();
 
             var format = data.FormatInfo.Format;
             // For single-document formats the first loop only rescales, and all items go into one

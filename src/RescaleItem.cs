@@ -144,7 +144,10 @@ namespace Emzi0767.MassMediaResizer6 {
                 g.DrawImage(img, Utilities.CalculateTargetRectangle(img.Size, this.ThumbnailBitmap.Size, RescaleMode.Fit), new Rectangle(Point.Empty, img.Size), GraphicsUnit.Pixel);
             }
 
-            this.Thumbnail = Imaging.CreateBitmapSourceFromHBitmap(this.ThumbnailBitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(this.ThumbnailBitmap.Width, this.ThumbnailBitmap.Height));
+            // The image source copies the GDI bitmap, whose handle is then deleted.
+            var hbitmap = this.ThumbnailBitmap.GetHbitmap();
+            this.Thumbnail = Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(this.ThumbnailBitmap.Width, this.ThumbnailBitmap.Height));
+            Win32.DeleteObject(hbitmap);
             // Freezing lets an ImageSource created on this worker thread be used by the UI thread.
             this.Thumbnail.Freeze();
 
@@ -174,7 +177,9 @@ namespace Emzi0767.MassMediaResizer6 {
             if (mode == RescaleMode.Width || mode == RescaleMode.Height)
                 ts = tr.Size;
 
-            var bmp = new Bitmap(ts.Width, ts.Height, img.PixelFormat);
+            // Graphics can't draw on an indexed format (GIFs, palette PNGs), so such a source gets
+            // a 32-bit ARGB canvas instead.
+            var bmp = new Bitmap(ts.Width, ts.Height, (img.PixelFormat & drawing.PixelFormat.Indexed) != 0 ? drawing.PixelFormat.Format32bppArgb : img.PixelFormat);
             // These pixel formats are treated as carrying alpha. Their uncovered area is cleared
             // to transparent, and every other format gets a black background.
             var transparency = bmp.PixelFormat == drawing.PixelFormat.Format32bppArgb || bmp.PixelFormat == drawing.PixelFormat.Format32bppPArgb || bmp.PixelFormat == drawing.PixelFormat.Format16bppArgb1555 || bmp.PixelFormat == drawing.PixelFormat.Format8bppIndexed;

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 
@@ -15,6 +16,13 @@ namespace Emzi0767.MassMediaResizer6
         [DllImport("user32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool GetCursorPos(out POINT point);
+
+        /// <summary>
+        /// Deletes a GDI object, such as a bitmap handle from <see cref="System.Drawing.Bitmap.GetHbitmap()"/>.
+        /// </summary>
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Gets the cursor's position on the screen, in pixels.
