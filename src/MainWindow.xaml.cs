@@ -40,7 +40,7 @@ namespace Emzi0767.MassMediaResizer6
         private RescaleModeInfo _currentRescaleMode;
 
         private readonly IEnumerable<RescaleFormatInfo> _conversionFormats;
-        private RescaleFormatInfo _currentConverstionFormat;
+        private RescaleFormatInfo _currentConversionFormat;
 
         private DirectoryInfo _outputDir;
         private string _outputName;
@@ -92,7 +92,7 @@ namespace Emzi0767.MassMediaResizer6
             this._currentRescaleMode = this._rescaleModes.First(xm => xm.Mode == RescaleMode.Width);
 
             this._conversionFormats = Utilities.BuildFormatInfoCache().ToList();
-            this._currentConverstionFormat = this._conversionFormats.First(xf => xf.Format == RescaleFormat.Original);
+            this._currentConversionFormat = this._conversionFormats.First(xf => xf.Format == RescaleFormat.Original);
 
             this._outputDir = Utilities.GetDefaultOutputDirectory();
             this._outputName = "";
@@ -193,7 +193,7 @@ namespace Emzi0767.MassMediaResizer6
                 RescaleModes = this._rescaleModes,
                 CurrentRescaleMode = this._currentRescaleMode,
                 ConversionFormats = this._conversionFormats,
-                CurrentConversionFormat = this._currentConverstionFormat,
+                CurrentConversionFormat = this._currentConversionFormat,
                 OutputDirectory = this._outputDir,
                 OutputName = this._outputName,
                 TargetSize = this._targetSize
@@ -205,7 +205,7 @@ namespace Emzi0767.MassMediaResizer6
             opw.ShowDialog();
 
             this._currentRescaleMode = opw.CurrentRescaleMode;
-            this._currentConverstionFormat = opw.CurrentConversionFormat;
+            this._currentConversionFormat = opw.CurrentConversionFormat;
             this._outputDir = opw.OutputDirectory;
             this._outputName = opw.OutputName;
             this._targetSize = opw.TargetSize;
@@ -263,7 +263,7 @@ namespace Emzi0767.MassMediaResizer6
             var data = new RescaleData
             {
                 Items = new List<RescaleItem>(this.Items),
-                FormatInfo = this._currentConverstionFormat,
+                FormatInfo = this._currentConversionFormat,
                 ModeInfo = this._currentRescaleMode,
                 TargetDirectory = this._outputDir,
                 OutputName = this._outputName,
