@@ -373,10 +373,10 @@ namespace Emzi0767.MassMediaResizer6
             var count = 1;
             // The zero-padding width is the digit count of total. 7 items give "0" and 120 give
             // "000", so with OutputName "photo" the seventh file is photo_007.png.
-            var cl10 = (int)Math.Log10(total) + 1;
-            var l10u = new string('0', cl10);
+            var digitCount = (int)Math.Log10(total) + 1;
+            var numberFormat = new string('0', digitCount);
             var compNames = !string.IsNullOrWhiteSpace(data.OutputName);
-            var ofnt = data.OutputName.Trim() + "_{0:" + l10u + "}{1}";
+            var outputNameFormat = data.OutputName.Trim() + "_{0:" + numberFormat + "}{1}";
 
             foreach (var item in data.Items)
             {
@@ -388,7 +388,7 @@ namespace Emzi0767.MassMediaResizer6
                     if (compNames)
                     {
                         // A null format extension keeps the source's extension, lowercased.
-                        outFile = string.Format(ofnt, count, data.FormatInfo.Extension ?? item.OriginalFile.Extension.ToLower());
+                        outFile = string.Format(outputNameFormat, count, data.FormatInfo.Extension ?? item.OriginalFile.Extension.ToLower());
                         outPath = Path.Combine(outPath, outFile);
                     }
                     else
