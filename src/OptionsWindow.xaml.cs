@@ -62,7 +62,7 @@ namespace Emzi0767.MassMediaResizer6 {
         /// </summary>
         public string OutputPath {
             // Returns null while no directory has been set.
-            get => this._output_dir?.FullName ?? null;
+            get => this._output_dir?.FullName;
             set {
                 // The DirectoryInfo constructor throws for a null or empty path, so this setter
                 // accepts only text that forms a path.
