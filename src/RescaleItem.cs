@@ -182,7 +182,7 @@ namespace Emzi0767.MassMediaResizer6 {
             var bmp = new Bitmap(ts.Width, ts.Height, (img.PixelFormat & drawing.PixelFormat.Indexed) != 0 ? drawing.PixelFormat.Format32bppArgb : img.PixelFormat);
             // These pixel formats are treated as carrying alpha. Their uncovered area is cleared
             // to transparent, and every other format gets a black background.
-            var transparency = bmp.PixelFormat == drawing.PixelFormat.Format32bppArgb || bmp.PixelFormat == drawing.PixelFormat.Format32bppPArgb || bmp.PixelFormat == drawing.PixelFormat.Format16bppArgb1555 || bmp.PixelFormat == drawing.PixelFormat.Format8bppIndexed;
+            var transparency = bmp.PixelFormat == drawing.PixelFormat.Format32bppArgb || bmp.PixelFormat == drawing.PixelFormat.Format32bppPArgb || bmp.PixelFormat == drawing.PixelFormat.Format16bppArgb1555;
             if (transparency)
                 bmp.MakeTransparent();
             using (var g = Graphics.FromImage(bmp)) {
